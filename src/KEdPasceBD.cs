@@ -84,9 +84,10 @@ namespace KEdPasceBD
         #region Envolturas de DataSnap
 
         /// <summary>
-        /// A CommunicationException or TimeoutException triggers one reconnect and one repeat of
-        /// the call. A failure during the repeat is thrown from inside the catch block, so it
-        /// reaches the caller unwrapped.
+        /// A CommunicationException triggers one reconnect and one repeat of the call. A failure
+        /// during the repeat is thrown from inside the catch block, so it reaches the caller
+        /// unwrapped. A timeout is reported without repeating, since the server may have applied
+        /// the delta.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -107,11 +108,9 @@ namespace KEdPasceBD
                 object valor = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return valor == null ? System.DBNull.Value : valor;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
-                InicializaServer();
-                object valor = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return valor == null ? System.DBNull.Value : valor;
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -542,8 +541,9 @@ namespace KEdPasceBD
         }
 
         /// <summary>
-        /// On connection loss or timeout, the session is rebuilt and logged in again, and the same
-        /// SQL request is sent a second time.
+        /// On connection loss, the session is rebuilt and logged in again, and the same SQL request
+        /// is sent a second time. A timeout is reported without resending, since the server may
+        /// have run the request.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -570,13 +570,9 @@ namespace KEdPasceBD
                 pDataOUT = pDataOUT1;
                 return Resultado;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
-                InicializaServer();
-                pDataIN1 = (object[])pDataIN;
-                Resultado = com.EjecutarSQL(pDataIN1, out pDataOUT1, out pStError);
-                pDataOUT = pDataOUT1;
-                return Resultado;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

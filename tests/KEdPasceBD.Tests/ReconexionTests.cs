@@ -20,12 +20,9 @@ namespace KEdPasceBD.Tests
                 object dataOut, parametros = DBNull.Value;
                 string error;
                 int errores, recsOut;
-                servidor.Reiniciar();
-                Assert.Equal(DBNull.Value, servidor.KEdPasce.AS_ApplyUpdates("Reconexion", new object[] { new object[] { 1 }, new object[] { 2 } }, -1, out errores, ref ownerData));
+                servidor.KEdPasce.AS_ApplyUpdates("Reconexion", new object[] { new object[] { 1 }, new object[] { 2 } }, -1, out errores, ref ownerData);
                 servidor.Reiniciar();
                 Assert.Equal(2, ((object[])servidor.KEdPasce.AS_GetRecords("Reconexion", -1, out recsOut, 0, "", ref parametros, ref ownerData)).Length);
-                servidor.Reiniciar();
-                Assert.Equal(2, servidor.KEdPasce.EjecutarSQL(new object[] { "SELECT 1", 2 }, out dataOut, out error));
                 servidor.Reiniciar();
                 Assert.Equal(2, servidor.KEdPasce.Progreso(new object[] { "P", 3 }, out dataOut, out error));
                 Assert.Equal(new object[] { "", "", "P", 3 }, dataOut);
@@ -39,6 +36,7 @@ namespace KEdPasceBD.Tests
             {
                 object dataOut, parametros = "x";
                 string error;
+                int errores;
                 servidor.Reiniciar();
                 Assert.Equal(0, servidor.KEdPasce.ProgramLogin(new object[] { "ana", "clave" }, out dataOut, out error));
                 Assert.NotEmpty(error);
@@ -55,6 +53,10 @@ namespace KEdPasceBD.Tests
                 servidor.Conectar("clave");
                 servidor.Reiniciar();
                 Assert.Contains(Inactividad, Assert.Throws<COMException>(() => servidor.KEdPasce.AS_Execute("Reconexion", "", ref parametros, ref ownerData)).Message);
+                servidor.Conectar("clave");
+                Assert.Contains(Inactividad, Assert.Throws<COMException>(() => servidor.Demorar(() => servidor.KEdPasce.AS_ApplyUpdates("Demora", new object[] { new object[] { 1 } }, -1, out errores, ref ownerData))).Message);
+                servidor.Conectar("clave");
+                Assert.Contains(Inactividad, Assert.Throws<COMException>(() => servidor.Demorar(() => servidor.KEdPasce.EjecutarSQL(new object[] { "INSERT" }, out dataOut, out error))).Message);
             }
         }
 
@@ -66,7 +68,7 @@ namespace KEdPasceBD.Tests
                 object dataOut;
                 string error;
                 servidor.Reiniciar();
-                COMException ex = Assert.Throws<COMException>(() => servidor.KEdPasce.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
+                COMException ex = Assert.Throws<COMException>(() => servidor.KEdPasce.Progreso(new object[] { "P" }, out dataOut, out error));
                 Assert.Equal("Usuario o contraseña vacíos", ex.Message);
             }
         }

@@ -1,7 +1,9 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.ServiceModel;
+using System.Threading;
 using KEdPasceServer;
 
 namespace KEdPasceBD.Tests
@@ -43,6 +45,28 @@ namespace KEdPasceBD.Tests
         {
             host.Close();
             host = ServidorKEdPasce.Abrir(puerto);
+        }
+
+        /// <summary>
+        /// Runs the call with a one-second timeout while the server's console, which logs each
+        /// call before it runs, is held for three seconds: the server answers after the timeout.
+        /// </summary>
+        public void Demorar(Action llamada)
+        {
+            object canal = typeof(KEdPasce).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(KEdPasce);
+            ((IContextChannel)canal).OperationTimeout = TimeSpan.FromSeconds(1);
+            ManualResetEventSlim tomada = new ManualResetEventSlim();
+            Thread consola = new Thread(() => { lock (Console.Out) { tomada.Set(); Thread.Sleep(3000); } });
+            consola.Start();
+            tomada.Wait();
+            try
+            {
+                llamada();
+            }
+            finally
+            {
+                consola.Join();
+            }
         }
 
         public void Dispose()
