@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using Xunit;
@@ -142,8 +141,7 @@ namespace KEdPasceBD.Tests
             using (Servidor servidor = new Servidor("clave"))
             {
                 servidor.KEdPasce.Dispose();
-                object canal = typeof(KEdPasce).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(servidor.KEdPasce);
-                Assert.Equal(CommunicationState.Closed, ((IClientChannel)canal).State);
+                Assert.Equal(CommunicationState.Closed, servidor.Canal.State);
             }
         }
 

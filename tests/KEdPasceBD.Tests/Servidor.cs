@@ -41,6 +41,14 @@ namespace KEdPasceBD.Tests
             }
         }
 
+        /// <summary>
+        /// The channel that KEdPasce keeps in its private field.
+        /// </summary>
+        public IClientChannel Canal
+        {
+            get { return (IClientChannel)typeof(KEdPasce).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(KEdPasce); }
+        }
+
         public void Reiniciar()
         {
             host.Close();
@@ -53,8 +61,7 @@ namespace KEdPasceBD.Tests
         /// </summary>
         public void Demorar(Action llamada)
         {
-            object canal = typeof(KEdPasce).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(KEdPasce);
-            ((IContextChannel)canal).OperationTimeout = TimeSpan.FromSeconds(1);
+            Canal.OperationTimeout = TimeSpan.FromSeconds(1);
             ManualResetEventSlim tomada = new ManualResetEventSlim();
             Thread consola = new Thread(() => { lock (Console.Out) { tomada.Set(); Thread.Sleep(3000); } });
             consola.Start();
