@@ -86,7 +86,7 @@ namespace KEdPasceBD.ServiceReference
         
         /// <summary>
         /// This operation may be sent twice after a reconnect, because the wrapper retries it on
-        /// connection loss or timeout.
+        /// connection loss.
         /// </summary>
         [global::System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKEdPasceWCF/EjecutarSQL", ReplyAction="http://kactus/IKEdPasceWCF/EjecutarSQLResponse")]
         [global::System.ServiceModel.ServiceKnownTypeAttribute(typeof(object[]))]
