@@ -494,8 +494,7 @@ namespace KEdPasceBD
             try
             {
                 object[] pDataIN1 = (object[])pDataIN;
-                int intResul = com.GenerarRMT(pDataIN1);                
-                return intResul;
+                return com.GenerarRMT(pDataIN1);
             }
             catch (FaultException ex)
             {
