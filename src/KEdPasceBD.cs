@@ -18,7 +18,7 @@ namespace KEdPasceBD
         /// The two values are kept so that a reconnect can rebuild the channel with the same
         /// settings.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
 
         /// <summary>
         /// This should be called after Set_Appserver. The input array is remembered and replayed on
@@ -70,8 +70,8 @@ namespace KEdPasceBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;        
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
 
         /// <summary>
         /// This user-facing text replaces the exception message when a call times out or the
@@ -675,7 +675,7 @@ namespace KEdPasceBD
         /// </summary>
         private void InicializaServer()
         {
-            this.Set_Appserver(g_valueA, g_valueB);
+            this.Set_Appserver(g_host, g_port);
             // If ProgramLogin itself loses the connection, it returns 0 and does not throw.
             // Execution then continues to the repeated call on the new channel.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -686,11 +686,11 @@ namespace KEdPasceBD
         /// The settings are stored before the channel is created, so InicializaServer can rebuild
         /// the channel from the same values. Each call replaces the current channel reference.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            this.com = new ServiceWrapper<IKEdPasceWCF>(valueA, valueB).Channel;    
+            g_host = host;
+            g_port = port;
+            this.com = new ServiceWrapper<IKEdPasceWCF>(host, port).Channel;    
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
